@@ -477,7 +477,7 @@ namespace iTube
 			this.btnMusic.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
 			this.toolTip1.SetToolTip(this.btnMusic, "現在のページの音楽を取得します。");
 			this.btnMusic.UseVisualStyleBackColor = true;
-			this.btnMusic.Click += new System.EventHandler(this.toolStripMenuItemMp3toFile_Click);
+			this.btnMusic.Click += new System.EventHandler(this.btnMusic_Click_1);
 			// 
 			// BtnCancel
 			// 
@@ -565,6 +565,7 @@ namespace iTube
 			this.BtnStop.TabStop = false;
 			this.toolTip1.SetToolTip(this.BtnStop, "ページの読み込みを中止します。");
 			this.BtnStop.UseVisualStyleBackColor = true;
+			this.BtnStop.Click += new System.EventHandler(this.BtnStop_Click);
 			// 
 			// BtnPrev
 			// 
@@ -639,7 +640,7 @@ namespace iTube
 			this.btnGo.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
 			this.btnGo.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
 			this.toolTip1.SetToolTip(this.btnGo, "現在のページの動画を取得します。");
-			this.btnGo.Click += new System.EventHandler(this.ToFileToolStripMenuItem_Click);
+			this.btnGo.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// progressBar
 			// 
@@ -1172,6 +1173,7 @@ namespace iTube
 			string[] ary = headers.GetValues("x-niconico-authflag");
 			if (ary[0] == "0")
 			{
+				httpWebResponse.Close();
 				MessageBox.Show("ログインできませんでした。\nユーザーIDの設定が間違っているか、メンテナンス中の可能性があります。");
 				cntned = false;
 				return "error";
@@ -1181,6 +1183,7 @@ namespace iTube
 
 			//ページを取得
 			Strings = streamReader.ReadToEnd();
+			streamReader.Close();
 
 			//タイトルを取得
 			httpWebRequest =
@@ -1196,6 +1199,7 @@ namespace iTube
 			streamReader = new System.IO.StreamReader(httpWebResponse.GetResponseStream());
 			//ページを取得
 			Strings = streamReader.ReadToEnd();
+			streamReader.Close();
 
 			Match pageTitleRegEx =
 				Regex.Match(Strings, @"<title>(.+?)‐(.+?)</title>",
@@ -1239,6 +1243,7 @@ namespace iTube
 
 			//ページを取得
 			Strings = streamReader.ReadToEnd();
+			streamReader.Close();
 
 			//URLデコードする
 			Encoding enc = System.Text.Encoding.GetEncoding("shift_jis");
@@ -1300,6 +1305,7 @@ namespace iTube
 					break;
 				int len = inStream.Read(buff, 0, buff.Length);
 				this.progressBar.Value += len;
+				Application.DoEvents();
 				if (len <= 0)
 					break;
 				outStream.Write(buff, 0, len);
@@ -1340,6 +1346,7 @@ namespace iTube
 			new System.IO.StreamReader(httpWebResponse.GetResponseStream());
 
 			string strings = streamReader.ReadToEnd();
+			streamReader.Close();
 
 			Match pageTitleRegEx =
 				Regex.Match(strings, @"<title>(.+?)</title>",
@@ -1431,6 +1438,7 @@ namespace iTube
 					break;
 				int len = inStream.Read(buff, 0, buff.Length);
 				this.progressBar.Value += len;
+				Application.DoEvents();
 				if (len <= 0)
 					break;
 				outStream.Write(buff, 0, len);
@@ -1462,6 +1470,7 @@ namespace iTube
 			HttpWebResponse mRes2 = (HttpWebResponse)mYtReq.GetResponse();
 			StreamReader sr1 = new StreamReader(mRes2.GetResponseStream());
 			string result_sr1 = sr1.ReadToEnd();
+			sr1.Close();
 
 			//成人コンテンツ確認
 			if (result_sr1.IndexOf("logging in") > -1)
@@ -1495,6 +1504,7 @@ namespace iTube
 
 				sr1 = new StreamReader(mRes2.GetResponseStream());
 				result_sr1 = sr1.ReadToEnd();
+				sr1.Close();
 
 				//年齢確認
 
@@ -1523,6 +1533,7 @@ namespace iTube
 
 				sr1 = new StreamReader(mRes2.GetResponseStream());
 				result_sr1 = sr1.ReadToEnd();
+				sr1.Close();
 			}
 
 			string req =
@@ -1672,6 +1683,7 @@ namespace iTube
 					break;
 				int len = inStream.Read(buff, 0, buff.Length);
 				this.progressBar.Value += len;
+				Application.DoEvents();
 				if (len <= 0)
 					break;
 				outStream.Write(buff, 0, len);
@@ -1712,6 +1724,7 @@ namespace iTube
 				progressBar.Maximum = mv_time;
 				while ((buff = reader.ReadLine()) != null | process.HasExited == false)
 				{
+					Application.DoEvents();
 					if (!cntned)
 						return;
 
@@ -1746,6 +1759,9 @@ namespace iTube
 		/// </summary>
 		private void doConvert()
 		{
+			//Mono ではコントロールを別スレッドから操作できないため、UI スレッドで処理する
+			if (this.InvokeRequired) { this.Invoke(new FormMain.doConvertDelegate(doConvert)); return; }
+
 			string strTitle;
 
 			string url = listViewList.Items[0].Text;
