@@ -143,7 +143,16 @@ namespace VideoDownloader.Tests
 		}
 
 		public string Status { get { return this.Do(() => this.Get<Label>("lblStatus").Text); } }
-		public string Url { get { return this.Do(() => this.Get<TextBox>("txtURL").Text); } }
+		/// <summary>
+		/// ブラウザが読み込みを終えた URL。URL 欄がそれを示していなければ null
+		/// </summary>
+		public string Url
+		{
+			get
+			{
+				return this.Do(() => this.Get<TextBox>("txtURL").Text == this.Get<AxSHDocVw.AxWebBrowser>("axWebBrowser1").LocationURL ? this.Get<TextBox>("txtURL").Text : null);
+			}
+		}
 
 		/// <summary>
 		/// 条件が成り立つまで UI スレッドで調べながら待つ
@@ -183,6 +192,7 @@ namespace VideoDownloader.Tests
 		/// </summary>
 		public void Get(string button, string menuItem, string url, string dialog = null, string path = null, int filterIndex = 1)
 		{
+			this.Wait(() => this.Get<AxSHDocVw.AxWebBrowser>("axWebBrowser1").LocationURL != "", "start page loaded");
 			this.Do(() => this.Get<TextBox>("txtURL").Text = url);
 			if (dialog != null) this.Do(() => this.Get<SaveFileDialog>(dialog).FilterIndex = filterIndex);
 			this.Click(button);
@@ -197,6 +207,7 @@ namespace VideoDownloader.Tests
 				part("fileNameComboBox").Text = path;
 				((Button)part("openSaveButton")).PerformClick();
 			});
+			this.Wait(() => !part("openSaveButton").Visible, "save dialog closed");
 		}
 
 		/// <summary>
@@ -217,8 +228,17 @@ namespace VideoDownloader.Tests
 
 		public void Dispose()
 		{
-			if (this.thread.IsAlive) this.invoker.BeginInvoke((MethodInvoker)this.Form.Close);
-			this.thread.Join();
+			// 実行中のダウンロードを止め、開いたままのダイアログがあれば閉じてから終わる
+			for (int i = 0; i < 50 && this.thread.IsAlive && this.Do(() => this.Get<ListView>("listViewList").Items.Count) > 0; i++)
+			{
+				this.Do(() => this.Get<Button>("BtnCancel").PerformClick());
+				Thread.Sleep(200);
+			}
+			if (this.thread.IsAlive) this.invoker.BeginInvoke((MethodInvoker)delegate
+			{
+				foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) f.Close();
+			});
+			this.thread.Join(30000);
 		}
 
 		/// <summary>

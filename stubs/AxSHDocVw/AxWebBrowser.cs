@@ -131,6 +131,7 @@ namespace AxSHDocVw
 		{
 			this.Stop();
 			IntPtr handle = this.Handle;	// イベントを UI スレッドへ戻すためにハンドルを作っておく
+			if (url.IndexOf("://") < 0) url = "http://" + url;
 			HttpWebRequest req;
 			try
 			{

@@ -126,7 +126,8 @@ class Sites:
                              links(self.videos, "niconico", "/watch/%s")), headers
         if path.startswith("/watch/") and self.video("niconico", path[7:]):
             v = self.video("niconico", path[7:])
-            return 200, page(v["title"] + "‐ニコニコ動画", "<h1>%s</h1>" % esc(v["title"])), headers
+            return 200, page(v["title"] + "‐ニコニコ動画", "<h1>%s</h1>%s" % (
+                esc(v["title"]), "ログイン中" if signed_in else "ログインしていません")), headers
         v = self.video("niconico", q.get("v", [""])[0])
         if path == "/api/getflv" and v:
             if not signed_in:
