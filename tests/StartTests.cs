@@ -41,11 +41,13 @@ namespace VideoDownloader.Tests
 		[Fact]
 		public void Settings_OkStoresTheValuesEncryptedAndTheNextStartReadsThemBack()
 		{
-			App.Reset();
+			App.Reset("2", Sites.Mail, Sites.Password);
 			using (App app = new App())
 			{
 				app.Click("設定ToolStripMenuItem");
 				Form config = app.Dialog("FormConfig");
+				Assert.Equal(Sites.Mail, app.Do(() => config.Controls.Find("textBoxId", true)[0].Text));
+				Assert.Equal("ニコニコ動画", app.Do(() => config.Controls.Find("comboBoxHomepage", true)[0].Text));
 				app.Do(() =>
 				{
 					config.Controls.Find("textBoxId", true)[0].Text = "new@example.jp";
