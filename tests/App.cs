@@ -34,7 +34,7 @@ namespace VideoDownloader.Tests
 			while (!File.Exists(Path.Combine(root, "stubs/sites/server.py"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
 			string state = Path.Combine(Home, "sites");
 			this.fast = Start(root, state, 0, out this.Fast);
-			this.slow = Start(root, state, 100000, out this.Slow);
+			this.slow = Start(root, state, 40000, out this.Slow);
 			Process.Start(new ProcessStartInfo("cert-sync", "--quiet --user \"" + state + "/ca.pem\"") { UseShellExecute = false }).WaitForExit();
 			WebRequest.DefaultWebProxy = this.Fast;
 		}

@@ -68,7 +68,7 @@ namespace VideoDownloader.Tests
 					app.Click("BtnNavigate");
 					app.Click("BtnStop");
 					app.Wait(() => app.Get<ToolStripStatusLabel>("toolStripStatusLabel2").Text == "中止しました", "stopped");
-					System.Threading.Thread.Sleep(5000);
+					System.Threading.Thread.Sleep(12000);	// 止めなければ読み込みが終わっている時間
 					Assert.Equal("http://www.youtube.com/", app.Do(() => app.Get<AxSHDocVw.AxWebBrowser>("axWebBrowser1").LocationURL));
 				}
 				finally
