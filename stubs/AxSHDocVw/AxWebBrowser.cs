@@ -139,7 +139,7 @@ namespace AxSHDocVw
 			}
 			catch (Exception ex)
 			{
-				this.Complete(null, url, "", ex.Message, index);
+				this.Complete(url, "", ex.Message, index);
 				return;
 			}
 			req.CookieContainer = this.cookies;
@@ -201,13 +201,13 @@ namespace AxSHDocVw
 				error = ex.Message;
 			}
 			if (req != this.request) return;	// 中止された、または次の読み込みが始まった
-			this.BeginInvoke((MethodInvoker)delegate { if (req == this.request) this.Complete(req, finalUrl, page, error, index); });
+			this.BeginInvoke((MethodInvoker)delegate { if (req == this.request) this.Complete(finalUrl, page, error, index); });
 		}
 
 		/// <summary>
 		/// 読み込みの完了を UI スレッドで処理する
 		/// </summary>
-		private void Complete(HttpWebRequest req, string finalUrl, string page, string error, int index)
+		private void Complete(string finalUrl, string page, string error, int index)
 		{
 			this.request = null;
 			this.location = finalUrl;
