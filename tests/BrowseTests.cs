@@ -85,7 +85,7 @@ namespace VideoDownloader.Tests
 			using (App app = new App())
 			{
 				app.Wait(() => app.Url == "http://www.youtube.com/", "start page");
-				Go(app, "http://www.nicovideo.jp/watch/sm9", "http://www.nicovideo.jp/watch/sm9");
+				Go(app, "www.nicovideo.jp/watch/sm9", "http://www.nicovideo.jp/watch/sm9");
 				Assert.Contains("ニコニコのテスト動画 ログイン中", app.Do(() => app.Get<Control>("axWebBrowser1").Controls[0].Text));
 			}
 		}

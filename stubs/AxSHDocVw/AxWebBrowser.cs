@@ -93,6 +93,7 @@ namespace AxSHDocVw
 
 		public void Navigate2(ref object URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
 		{
+			if (URL.ToString().IndexOf("://") < 0) URL = "http://" + URL;
 			DWebBrowserEvents2_BeforeNavigate2Event e = new DWebBrowserEvents2_BeforeNavigate2Event(URL);
 			if (this.BeforeNavigate2 != null) this.BeforeNavigate2(this, e);
 			if (e.cancel) return;
@@ -131,7 +132,6 @@ namespace AxSHDocVw
 		{
 			this.Stop();
 			IntPtr handle = this.Handle;	// イベントを UI スレッドへ戻すためにハンドルを作っておく
-			if (url.IndexOf("://") < 0) url = "http://" + url;
 			HttpWebRequest req;
 			try
 			{
