@@ -1140,7 +1140,7 @@ namespace iTube
 
 			this.lblStatus.Text = m_ResourceManager.GetString("GettingLink");
 
-			string postString = "site=niconico&mail=" + n_id + "&password=" + n_pw;
+			string postString = "site=niconico&mail=" + System.Web.HttpUtility.UrlEncode(n_id) + "&password=" + System.Web.HttpUtility.UrlEncode(n_pw);
 			Byte[] postDataBytes = Encoding.ASCII.GetBytes(postString);
 
 			httpWebRequest =
@@ -1289,6 +1289,8 @@ namespace iTube
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.ToString());
+				cntned = false;
+				return "error";
 			}
 
 			Stream inStream = httpWebResponse.GetResponseStream();
@@ -1296,7 +1298,7 @@ namespace iTube
 			FLVPath = Path.GetTempFileName();
 			Stream outStream = File.OpenWrite(FLVPath);
 
-			progressBar.Maximum = (int)httpWebResponse.ContentLength;
+			progressBar.Maximum = (int)Math.Max(httpWebResponse.ContentLength, 0);
 
 			byte[] buff = new byte[8192];
 			for (; ; )
@@ -1304,7 +1306,7 @@ namespace iTube
 				if (!cntned)
 					break;
 				int len = inStream.Read(buff, 0, buff.Length);
-				this.progressBar.Value += len;
+				this.progressBar.Value = Math.Min(this.progressBar.Value + len, this.progressBar.Maximum);
 				Application.DoEvents();
 				if (len <= 0)
 					break;
@@ -1422,6 +1424,8 @@ namespace iTube
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.ToString());
+				cntned = false;
+				return "error";
 			}
 
 			Stream inStream = httpWebResponse.GetResponseStream();
@@ -1429,7 +1433,7 @@ namespace iTube
 			FLVPath = Path.GetTempFileName();
 			Stream outStream = File.OpenWrite(FLVPath);
 
-			progressBar.Maximum = (int)httpWebResponse.ContentLength;
+			progressBar.Maximum = (int)Math.Max(httpWebResponse.ContentLength, 0);
 
 			byte[] buff = new byte[8192];
 			for (; ; )
@@ -1437,7 +1441,7 @@ namespace iTube
 				if (!cntned)
 					break;
 				int len = inStream.Read(buff, 0, buff.Length);
-				this.progressBar.Value += len;
+				this.progressBar.Value = Math.Min(this.progressBar.Value + len, this.progressBar.Maximum);
 				Application.DoEvents();
 				if (len <= 0)
 					break;
@@ -1674,7 +1678,7 @@ namespace iTube
 			FLVPath = Path.GetTempFileName();
 			Stream outStream = File.OpenWrite(FLVPath);
 
-			progressBar.Maximum = (int)mRes2.ContentLength;
+			progressBar.Maximum = (int)Math.Max(mRes2.ContentLength, 0);
 
 			byte[] buff = new byte[8192];
 			for (; ; )
@@ -1682,7 +1686,7 @@ namespace iTube
 				if (!cntned)
 					break;
 				int len = inStream.Read(buff, 0, buff.Length);
-				this.progressBar.Value += len;
+				this.progressBar.Value = Math.Min(this.progressBar.Value + len, this.progressBar.Maximum);
 				Application.DoEvents();
 				if (len <= 0)
 					break;
@@ -1727,6 +1731,8 @@ namespace iTube
 					Application.DoEvents();
 					if (!cntned)
 						return;
+					if (buff == null)
+						continue;
 
 					if (flag)
 					{
@@ -1744,7 +1750,7 @@ namespace iTube
 						RegexOptions.Compiled);
 					if (mc.Success == true)
 					{
-						progressBar.Value = int.Parse(mc.Groups[1].Value);
+						progressBar.Value = Math.Min(int.Parse(mc.Groups[1].Value), progressBar.Maximum);
 					}
 				}
 			}
@@ -1818,6 +1824,12 @@ namespace iTube
 				MessageBox.Show(e2.ToString());
 				this.lblStatus.Text = m_ResourceManager.GetString("ErrorFailedToDownload");
 				setGUI(true);
+				listViewList.Items[0].Remove();
+				if (listViewList.Items.Count >= 1)
+				{
+					FormMain.doConvertDelegate dcd1 = new FormMain.doConvertDelegate(doConvert);
+					dcd1.BeginInvoke(null, null);
+				}
 				return;
 			}
 
@@ -2020,6 +2032,12 @@ namespace iTube
 						this.lblStatus.Text = m_ResourceManager.GetString("ErrorNotExistsDrive");
 						progressBar.Value = 0;
 						setGUI(true);
+						listViewList.Items[0].Remove();
+						if (listViewList.Items.Count >= 1)
+						{
+							FormMain.doConvertDelegate dcd1 = new FormMain.doConvertDelegate(doConvert);
+							dcd1.BeginInvoke(null, null);
+						}
 						return;
 					}
 
@@ -2153,6 +2171,12 @@ namespace iTube
 						this.lblStatus.Text = m_ResourceManager.GetString("ErrorNotExistsDrive");
 						progressBar.Value = 0;
 						setGUI(true);
+						listViewList.Items[0].Remove();
+						if (listViewList.Items.Count >= 1)
+						{
+							FormMain.doConvertDelegate dcd1 = new FormMain.doConvertDelegate(doConvert);
+							dcd1.BeginInvoke(null, null);
+						}
 						return;
 					}
 
@@ -2466,6 +2490,7 @@ namespace iTube
 				//		Mutexを取得できなかった場合はすでに起動していると判断し終了
 				MessageBox.Show("既に起動しています。");
 				System.Windows.Forms.Application.Exit();
+				return;
 			}
 
 			//UIカルチャを日本語に設定
@@ -2989,7 +3014,7 @@ namespace iTube
 									if (e.uRL.ToString().IndexOf("search?ref=top") != -1)
 									{
 										e.cancel = true;
-										niconicoLogin(FormMain.n_id, FormMain.n_pw, "&next_url=" + System.Uri.UnescapeDataString(e.uRL.ToString().Replace("search?ref=top&s=", "search/")));
+										niconicoLogin(FormMain.n_id, FormMain.n_pw, "&next_url=" + System.Web.HttpUtility.UrlEncode(e.uRL.ToString().Replace("search?ref=top&s=", "search/")));
 										return;
 									}
 
@@ -3039,7 +3064,7 @@ namespace iTube
 
 									//上記以外のページは強制ログインさせる
 									e.cancel = true;
-									niconicoLogin(FormMain.n_id, FormMain.n_pw, "&next_url=" + e.uRL.ToString());
+									niconicoLogin(FormMain.n_id, FormMain.n_pw, "&next_url=" + System.Web.HttpUtility.UrlEncode(e.uRL.ToString()));
 									return;
 								}
 							}
@@ -3047,7 +3072,7 @@ namespace iTube
 							{
 								//タグ
 								e.cancel = true;
-								niconicoLogin(FormMain.n_id, FormMain.n_pw, "&next_url=" + System.Uri.UnescapeDataString(e.uRL.ToString()));
+								niconicoLogin(FormMain.n_id, FormMain.n_pw, "&next_url=" + System.Web.HttpUtility.UrlEncode(e.uRL.ToString()));
 							}
 						}
 					}
@@ -3172,15 +3197,15 @@ namespace iTube
 		{
 			//ニコニコ動画へログインする
 			string data = "site=niconico";
-			data += "&mail=" + mail;
-			data += "&password=" + password;
+			data += "&mail=" + System.Web.HttpUtility.UrlEncode(mail);
+			data += "&password=" + System.Web.HttpUtility.UrlEncode(password);
 
 			if (!etcword.Equals(""))
 			{
 				data += etcword;
 			}
 
-			object Headers = "Content-Type: application/x-www-form-urlencoded\n\r";
+			object Headers = "Content-Type: application/x-www-form-urlencoded\r\n";
 			object url_data;
 			object targetFrameName = "";
 			object uri = "https://secure.nicovideo.jp/secure/login.php";

@@ -114,11 +114,10 @@ namespace VideoDownloader.Tests
 			using (App app = new App())
 			{
 				app.Get("btnMusic", "toolStripMenuItemMp3toPSP", "http://www.youtube.com/watch?v=yt-cat01");
-				app.Wait(() => app.Status == "PSP が見つかりません。PSP を接続してください", "no PSP");
-			}
-			Directory.CreateDirectory("/MP_ROOT");
-			using (App app = new App())
-			{
+				app.WaitQueue();
+				Assert.Equal("PSP が見つかりません。PSP を接続してください", app.Status);
+				// PSP を接続すれば、次の項目は転送される
+				Directory.CreateDirectory("/MP_ROOT");
 				app.Get("btnMusic", "toolStripMenuItemMp3toPSP", "http://video.google.co.jp/videoplay?docid=1001");
 				app.WaitQueue();
 			}
@@ -175,13 +174,14 @@ namespace VideoDownloader.Tests
 			using (App app = new App())
 			{
 				List<string> statuses = new List<string>();
-				app.Do(() => app.Get<Label>("lblStatus").TextChanged += (s, e) => statuses.Add(((Label)s).Text));
+				app.Do(() => app.Get<Label>("lblStatus").TextChanged += (s, e) => statuses.Add(((Label)s).InvokeRequired ? "別のスレッドから: " + ((Label)s).Text : ((Label)s).Text));
 				app.Get("btnGo", "ToFileToolStripMenuItem", "http://www.youtube.com/watch?v=yt-cat01", "saveFileDialog1", this.dir + "cancelled.mp4", 2);
 				app.Get("btnGo", "ToFileToolStripMenuItem", "http://www.youtube.com/watch?v=yt-old4", "saveFileDialog1", this.dir + "next.mp4", 2);
 				app.Wait(() => app.Get<ListView>("listViewList").Items.Count == 2 && app.Status == "動画をダウンロードしています...", "downloading");
 				app.Click("BtnCancel");
 				app.WaitQueue();
 				Assert.Contains("中止しました", statuses);
+				Assert.DoesNotContain(statuses, status => status.StartsWith("別のスレッドから"));
 				Assert.Equal(new[] { "http://www.youtube.com/watch?v=yt-old4" }, app.Do(() => app.Get<ListView>("listViewLog").Items.Cast<ListViewItem>().Select(item => item.SubItems[2].Text).ToArray()));
 			}
 			Assert.False(File.Exists(this.dir + "cancelled.mp4"));
@@ -198,6 +198,12 @@ namespace VideoDownloader.Tests
 				Assert.Equal("無効なURLです。", app.Message());
 				app.Get("btnMusic", "toolStripMenuItemMp3toPSP", "http://www.nicovideo.jp/watch/sm9");
 				Assert.StartsWith("ユーザーIDが設定されていません。", app.Message());
+
+				// ダウンロードに失敗した項目はキューから消え、次の項目が動く
+				app.Get("btnGo", "ToFileToolStripMenuItem", "http://www.youtube.com/watch?v=missing", "saveFileDialog1", this.dir + "missing.mpg");
+				Assert.Contains("404", app.Message());
+				app.WaitQueue();
+				Assert.Equal("ダウンロードに失敗しました", app.Status);
 
 				app.Get("btnGo", "ToFileToolStripMenuItem", "http://video.google.com/videoplay?docid=1002", "saveFileDialog1", this.dir + "external.mpg");
 				Assert.StartsWith("動画の取得に失敗しました。", app.Message());
