@@ -21,7 +21,7 @@ namespace iTube
 	/// </summary>
 	public class FormMain : System.Windows.Forms.Form
 	{
-		private System.Resources.ResourceManager m_ResourceManager = new System.Resources.ResourceManager("iTube.Myresource",
+		private System.Resources.ResourceManager m_ResourceManager = new System.Resources.ResourceManager("iTube.MyResource",
 			System.Reflection.Assembly.GetExecutingAssembly());		// リソースマネージャーオブジェクト
 
 		/// <summary>
