@@ -477,7 +477,7 @@ namespace iTube
 			this.btnMusic.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
 			this.toolTip1.SetToolTip(this.btnMusic, "現在のページの音楽を取得します。");
 			this.btnMusic.UseVisualStyleBackColor = true;
-			this.btnMusic.Click += new System.EventHandler(this.btnMusic_Click_1);
+			this.btnMusic.Click += new System.EventHandler(this.btnMusic_Click);
 			// 
 			// BtnCancel
 			// 
@@ -640,7 +640,7 @@ namespace iTube
 			this.btnGo.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
 			this.btnGo.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
 			this.toolTip1.SetToolTip(this.btnGo, "現在のページの動画を取得します。");
-			this.btnGo.Click += new System.EventHandler(this.button1_Click);
+			this.btnGo.Click += new System.EventHandler(this.btnGo_Click);
 			// 
 			// progressBar
 			// 
@@ -2374,7 +2374,7 @@ namespace iTube
 		}
 		#endregion
 
-		private void button1_Click(object sender, EventArgs e)
+		private void btnGo_Click(object sender, EventArgs e)
 		{
 			contextMenuStripGet.Show(System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y);
 		}
@@ -2580,7 +2580,7 @@ namespace iTube
 			this.DLSite = 0;
 		}
 
-		private void btnMusic_Click_1(object sender, EventArgs e)
+		private void btnMusic_Click(object sender, EventArgs e)
 		{
 			//取得するためのメニューをマウスの位置に表示
 			contextMenuStripGetMusic.Show(System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y);
@@ -3078,11 +3078,6 @@ namespace iTube
 					}
 				}
 			}
-		}
-
-		private void btnMusic_Click(object sender, EventArgs e)
-		{
-
 		}
 
         /// <summary>
