@@ -87,7 +87,7 @@ namespace iTube
 		private System.Windows.Forms.ColumnHeader columnHeader6;
 		private System.Windows.Forms.ImageList imageListListIcon;
 		private System.Windows.Forms.ContextMenuStrip contextMenuStripGet;
-		private System.Windows.Forms.ToolStripMenuItem ToiTunesToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem ToPSPToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem ToFileToolStripMenuItem;
 		private System.Windows.Forms.SaveFileDialog saveFileDialog1;
 		private System.Windows.Forms.Button BtnUpItem;
@@ -340,7 +340,7 @@ namespace iTube
 			this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
 			this.ニコニコ動画のTOPToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.contextMenuStripGet = new System.Windows.Forms.ContextMenuStrip(this.components);
-			this.ToiTunesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.ToPSPToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.ToFileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
 			this.contextMenuStripEditList = new System.Windows.Forms.ContextMenuStrip(this.components);
@@ -953,18 +953,18 @@ namespace iTube
 			// contextMenuStripGet
 			// 
 			this.contextMenuStripGet.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.ToiTunesToolStripMenuItem,
+            this.ToPSPToolStripMenuItem,
             this.ToFileToolStripMenuItem});
 			this.contextMenuStripGet.Name = "contextMenuStripGet";
 			this.contextMenuStripGet.Size = new System.Drawing.Size(138, 48);
 			// 
-			// ToiTunesToolStripMenuItem
+			// ToPSPToolStripMenuItem
 			// 
-			this.ToiTunesToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("ToiTunesToolStripMenuItem.Image")));
-			this.ToiTunesToolStripMenuItem.Name = "ToiTunesToolStripMenuItem";
-			this.ToiTunesToolStripMenuItem.Size = new System.Drawing.Size(137, 22);
-			this.ToiTunesToolStripMenuItem.Text = "PSP へ転送";
-			this.ToiTunesToolStripMenuItem.Click += new System.EventHandler(this.ToiTunesToolStripMenuItem_Click);
+			this.ToPSPToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("ToPSPToolStripMenuItem.Image")));
+			this.ToPSPToolStripMenuItem.Name = "ToPSPToolStripMenuItem";
+			this.ToPSPToolStripMenuItem.Size = new System.Drawing.Size(137, 22);
+			this.ToPSPToolStripMenuItem.Text = "PSP へ転送";
+			this.ToPSPToolStripMenuItem.Click += new System.EventHandler(this.ToPSPToolStripMenuItem_Click);
 			// 
 			// ToFileToolStripMenuItem
 			// 
@@ -2431,7 +2431,7 @@ namespace iTube
 		}
 
 		//PSP へ転送をクリック
-		private void ToiTunesToolStripMenuItem_Click(object sender, EventArgs e)
+		private void ToPSPToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			//動画が有効かどうかの様子を見る
 			string urltext = this.txtURL.Text;

@@ -98,7 +98,7 @@ namespace VideoDownloader.Tests
 			{
 				for (int i = 0; i < 2; i++)
 				{
-					app.Get("btnGo", "ToiTunesToolStripMenuItem", "http://www.youtube.com/watch?v=yt-cat01");
+					app.Get("btnGo", "ToPSPToolStripMenuItem", "http://www.youtube.com/watch?v=yt-cat01");
 					app.WaitQueue();
 				}
 			}
