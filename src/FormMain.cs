@@ -1224,13 +1224,13 @@ namespace iTube
 			this.lblStatus.Text = m_ResourceManager.GetString("Downloading");
 
 			//動画IDの取得
-			Match mYtReq =
+			Match match =
 				Regex.Match(pageURL, @"watch/(.+?)$",
 				RegexOptions.Compiled);
 
 			//必要なパラメータの取得とFLVのURLのゲット
 			httpWebRequest =
-				(HttpWebRequest)WebRequest.Create("http://www.nicovideo.jp/api/getflv?v=" + mYtReq.Groups[1].ToString());
+				(HttpWebRequest)WebRequest.Create("http://www.nicovideo.jp/api/getflv?v=" + match.Groups[1].ToString());
 
 			//CookieContainerを指定（これでCookieを保存してくれるらしい）
 			httpWebRequest.CookieContainer = cookieContainer;
@@ -1253,9 +1253,9 @@ namespace iTube
 			//動画の時間の取得を試みる
 			try
 			{
-				mYtReq = Regex.Match(str[1], @"l=(\d+?)$",
+				match = Regex.Match(str[1], @"l=(\d+?)$",
 				RegexOptions.Compiled);
-				mv_time = int.Parse(mYtReq.Groups[1].ToString());
+				mv_time = int.Parse(match.Groups[1].ToString());
 				mv_time = (mv_time - (mv_time % 1000)) / 1000;
 			}
 			catch (Exception)
@@ -1264,10 +1264,10 @@ namespace iTube
 			}
 
 			//動画のURLを取得する
-			mYtReq =
+			match =
 				Regex.Match(str[2], @"url=(.+?)$");
 
-			string url = System.Web.HttpUtility.UrlDecode(mYtReq.Groups[1].ToString(), enc);
+			string url = System.Web.HttpUtility.UrlDecode(match.Groups[1].ToString(), enc);
 
 			//URLからファイルをダウンロード
 			try
@@ -1547,39 +1547,39 @@ namespace iTube
 			req = req.Replace("\n", "");
 			req = req.Replace("\t", "");
 			//タイトルを取得する
-			Match mYtReq2 =
+			Match match =
 				Regex.Match(req, @"<title>( *)(.*)( *)\-( *)YouTube( *)</title>",
 				RegexOptions.Compiled);
-			string VDid = mYtReq2.Groups[2].ToString();
+			string pageTitle = match.Groups[2].ToString();
 
-			VDid = VDid.TrimStart();
+			pageTitle = pageTitle.TrimStart();
 			//先頭に\u202cが入っていることがあったので消す
-			VDid = VDid.Replace("&#x202a;", "");
-			VDid = VDid.Replace("&#x202c;", "");
-			VDid = VDid.Replace("&rlm;", "");
+			pageTitle = pageTitle.Replace("&#x202a;", "");
+			pageTitle = pageTitle.Replace("&#x202c;", "");
+			pageTitle = pageTitle.Replace("&rlm;", "");
 			//ファイル保存名に使用できない文字・単語を-に置き換えています
-			VDid = System.Text.RegularExpressions.Regex.Replace(VDid, @"[\\/:,;*?""<>|]", @"_");
-			VDid = VDid.Replace('\\', '-');
-			VDid = VDid.Replace('¥', '-');
-			VDid = VDid.Replace('/', '-');
-			VDid = VDid.Replace('*', '-');
-			VDid = VDid.Replace('?', '-');
-			VDid = VDid.Replace("&quot;", "-");
-			VDid = VDid.Replace('<', '-');
-			VDid = VDid.Replace('>', '-');
-			VDid = VDid.Replace('|', '-');
-			VDid = VDid.Replace("&amp_", "&");
-			VDid = ValidFileName(VDid);
+			pageTitle = System.Text.RegularExpressions.Regex.Replace(pageTitle, @"[\\/:,;*?""<>|]", @"_");
+			pageTitle = pageTitle.Replace('\\', '-');
+			pageTitle = pageTitle.Replace('¥', '-');
+			pageTitle = pageTitle.Replace('/', '-');
+			pageTitle = pageTitle.Replace('*', '-');
+			pageTitle = pageTitle.Replace('?', '-');
+			pageTitle = pageTitle.Replace("&quot;", "-");
+			pageTitle = pageTitle.Replace('<', '-');
+			pageTitle = pageTitle.Replace('>', '-');
+			pageTitle = pageTitle.Replace('|', '-');
+			pageTitle = pageTitle.Replace("&amp_", "&");
+			pageTitle = ValidFileName(pageTitle);
 
 			//動画の時間の取得を試みる
 			try
 			{
-				mYtReq2 =
+				match =
 					Regex.Match(result_sr1, @"""length_seconds"":( *)([0-9]*)",
 					RegexOptions.Compiled);
-				String strMins = mYtReq2.Groups[2].ToString();
-				strMins = strMins.Trim();
-				mv_time = int.Parse(strMins);
+				String strSecs = match.Groups[2].ToString();
+				strSecs = strSecs.Trim();
+				mv_time = int.Parse(strSecs);
 			}
 			catch (Exception)
 			{
@@ -1589,11 +1589,11 @@ namespace iTube
 			this.lblStatus.Text = m_ResourceManager.GetString("Downloading");
 
 			//動画のURLを取得する
-			mYtReq2 =
+			match =
 				Regex.Match(result_sr1, @"url_encoded_fmt_stream_map.*itag=[0-9][0-9]?",
 				RegexOptions.Compiled);
 
-			string req1 = mYtReq2.Groups[0].ToString();
+			string req1 = match.Groups[0].ToString();
 			req1 = req1.Replace("url_encoded_fmt_stream_map\": \"", "");
 			req1 = req1.Replace("\\u0026", "&");
 			String[] url_encoded_fmt_stream_mapsplit = req1.Split(',');
@@ -1697,7 +1697,7 @@ namespace iTube
 
 			this.lblStatus.Text = m_ResourceManager.GetString("Downloaded");
 
-			return VDid;
+			return pageTitle;
 		}
 
 		/// <summary>
