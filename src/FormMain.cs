@@ -1503,8 +1503,7 @@ namespace iTube
 				reqStream1.Close();
 
 				mRes2 = (HttpWebResponse)mYtReq.GetResponse();
-				System.Net.CookieCollection cookies = new CookieCollection();
-				cookies = mRes2.Cookies;
+				System.Net.CookieCollection cookies = mRes2.Cookies;
 
 				sr1 = new StreamReader(mRes2.GetResponseStream());
 				result_sr1 = sr1.ReadToEnd();
@@ -2422,7 +2421,7 @@ namespace iTube
 			if (this.saveFileDialog1.ShowDialog() == DialogResult.Cancel)
 				return;
 
-			AddList(urltext, this.DLSite, this.saveFileDialog1.FilterIndex, this.saveFileDialog1.FileName.ToString());
+			AddList(urltext, this.DLSite, this.saveFileDialog1.FilterIndex, this.saveFileDialog1.FileName);
 			if (listViewList.Items.Count == 1)
 			{
 				FormMain.doConvertDelegate dcd1 = new FormMain.doConvertDelegate(doConvert);
@@ -2511,8 +2510,7 @@ namespace iTube
 			if (!System.IO.Directory.Exists(DocPath)) System.IO.Directory.CreateDirectory(DocPath);
 
 			//設定情報を読み込み
-			StringBuilder sb;
-			sb = new StringBuilder(1024);
+			StringBuilder sb = new StringBuilder(1024);
 			FormMain.IniFileHandler.GetPrivateProfileString("general", "itunes_pass", DocPath, sb, Convert.ToUInt32(sb.Capacity), DocPath + "settings.ini");
 
 			FormMain.IniFileHandler.GetPrivateProfileString("general", "homepage", "0", sb, Convert.ToUInt32(sb.Capacity), DocPath + "settings.ini");
@@ -2590,8 +2588,7 @@ namespace iTube
 		{
 			if (axWebBrowser1.LocationURL == txtURL.Text) return;
 
-			string str_URL = axWebBrowser1.LocationURL;
-			this.txtURL.Text = str_URL;
+			this.txtURL.Text = axWebBrowser1.LocationURL;
 		}
 
 		private void BtnPrev_Click(object sender, EventArgs e)
@@ -3086,7 +3083,6 @@ namespace iTube
         private string getSonyMovDirPath()
 		{
 			string strMPROOT = "MP_ROOT\\";
-			string DirPath = "";
 
 			string[] strLgcDrv = System.IO.Directory.GetLogicalDrives();
 
@@ -3097,8 +3093,7 @@ namespace iTube
 				{
 					strMPROOT = "VIDEO\\";
 					if (!System.IO.Directory.Exists(strLgcDrv[j] + strMPROOT)) System.IO.Directory.CreateDirectory(strLgcDrv[j] + strMPROOT);
-					DirPath = strLgcDrv[j] + strMPROOT;
-					return DirPath;
+					return strLgcDrv[j] + strMPROOT;
 				}
 			}
 
@@ -3108,7 +3103,6 @@ namespace iTube
 		private string getSonyMP3DirPath()
 		{
 			string strMPROOT = "MP_ROOT\\";
-			string DirPath = "";
 
 			string[] strLgcDrv = System.IO.Directory.GetLogicalDrives();
 
@@ -3119,8 +3113,7 @@ namespace iTube
 				{
 					strMPROOT = "MUSIC\\";
 					if (!System.IO.Directory.Exists(strLgcDrv[j] + strMPROOT)) System.IO.Directory.CreateDirectory(strLgcDrv[j] + strMPROOT);
-					DirPath = strLgcDrv[j] + strMPROOT;
-					return DirPath;
+					return strLgcDrv[j] + strMPROOT;
 				}
 			}
 
@@ -3304,7 +3297,7 @@ namespace iTube
 			if (this.saveFileDialog2.ShowDialog() == DialogResult.Cancel)
 				return;
 
-			AddList(urltext, this.DLSite, 6, this.saveFileDialog2.FileName.ToString());
+			AddList(urltext, this.DLSite, 6, this.saveFileDialog2.FileName);
 			if (listViewList.Items.Count == 1)
 			{
 				FormMain.doConvertDelegate dcd1 = new FormMain.doConvertDelegate(doConvert);
